@@ -111,7 +111,7 @@ namespace ObraRo
                     }
 
 
-                    switch (days)
+                    switch (char.ToUpperInvariant(days[0]) + days.Substring(1))
                     {
                         case "Sun":
                             count -= 6;

@@ -117,8 +117,9 @@ namespace ObraRo
                 }
                 else
                 {
-                    // Throws, and so returns null, if the AppData folder has not been created yet,
-                    // because FileMode.OpenOrCreate does not create directories.
+                    // FileMode.OpenOrCreate does not create directories, so the AppData folder is
+                    // created first.
+                    Directory.CreateDirectory(UserAppDataPath);
                     FileStream fs = new FileStream(Path.Combine(UserAppDataPath, filename), FileMode.OpenOrCreate);
                     return fs;
                 }

@@ -40,16 +40,20 @@ namespace ObraRo
         public static string ErrorMessage = string.Empty;
 
         /// <summary>
-        /// Only SecureFile's own full type name is bound. Any other type in the stream throws, and
-        /// Deserialize then returns null.
+        /// Only the types that a saved SecureFile or SecureProjectFile holds are bound: the two
+        /// classes and the column lists. Any other type in the stream throws, and Deserialize then
+        /// returns null.
         /// </summary>
         private sealed class SecureFileBinder : SerializationBinder
         {
             public override Type BindToType(string assemblyName, string typeName)
             {
-                if (typeName == typeof(SecureFile).FullName)
+                foreach (Type type in new Type[] { typeof(SecureFile), typeof(SecureProjectFile), typeof(List<String>) })
                 {
-                    return typeof(SecureFile);
+                    if (typeName == type.FullName)
+                    {
+                        return type;
+                    }
                 }
                 throw new SerializationException("Unexpected type in secure file: " + typeName);
             }

@@ -227,10 +227,9 @@ namespace ObraRo
 
 		    // read my bad line
 		    line = reader.ReadLine();
-		    // Drops two characters, the one before linePosition and the one at it, and puts a
-		    // single space in their place. For "ab?cd" at position 3 this gives "a cd". This suits
-		    // an invalid character that occupies two UTF-16 units, such as a surrogate pair.
-		    line = line.Substring(0, linePosition-1) + space + line.Substring(linePosition+1);
+		    // Puts a single space in place of the character at linePosition. For "ab?cd" at
+		    // position 3 this gives "ab cd".
+		    line = line.Substring(0, linePosition-1) + space + line.Substring(linePosition);
 		    writer.WriteLine(line);
 
 		    line = reader.ReadToEnd();

@@ -1,0 +1,23 @@
+using System.ComponentModel;
+using System.Linq;
+using Xunit;
+
+namespace ObraRo.Tests
+{
+    public class EnumWrapperTests
+    {
+        enum Shade
+        {
+            [Description("Light grey")] Light,
+            Dark
+        }
+
+        [Fact]
+        public void ListsEveryValueWithItsDescriptionOrName()
+        {
+            var enums = EnumWrapper<Shade>.GetEnums();
+            Assert.Equal(new[] { "Light", "Dark" }, enums.Select(e => e.obj.ToString()));
+            Assert.Equal(new[] { "Light grey", "Dark" }, enums.Select(e => e.ToString()));
+        }
+    }
+}
