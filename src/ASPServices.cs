@@ -77,9 +77,9 @@ namespace ObraRo
                 webSite = webSite.Substring(websitePrefixLong.Length);
             }
 
-            // The path becomes "\" plus the virtual directory, so a null virtual directory opens
-            // the site root "\".
-            Configuration conf = WebConfigurationManager.OpenWebConfiguration("\\" + virtualDirectory, webSite);
+            // The path becomes "/" plus the virtual directory, so a null virtual directory opens
+            // the site root "/".
+            Configuration conf = WebConfigurationManager.OpenWebConfiguration("/" + virtualDirectory, webSite);
 
             if (conf != null)
             {
@@ -106,7 +106,7 @@ namespace ObraRo
                 webSite = webSite.Substring(websitePrefixLong.Length);
             }
 
-            Configuration conf = WebConfigurationManager.OpenWebConfiguration("\\" + virtualDirectory, webSite);
+            Configuration conf = WebConfigurationManager.OpenWebConfiguration("/" + virtualDirectory, webSite);
 
             if (conf != null)
             {
@@ -127,7 +127,7 @@ namespace ObraRo
                 webSite = webSite.Substring(websitePrefixLong.Length);
             }
 
-            Configuration conf = WebConfigurationManager.OpenWebConfiguration("\\" + virtualDirectory, webSite);
+            Configuration conf = WebConfigurationManager.OpenWebConfiguration("/" + virtualDirectory, webSite);
 
             if (conf != null)
             {
@@ -138,10 +138,9 @@ namespace ObraRo
                 // When an existing entry is found, only its connection string is replaced and its
                 // provider stays as it was. Otherwise a new entry is added with the given
                 // provider.
-                int index = conf.ConnectionStrings.ConnectionStrings.IndexOf(connectSettings);
-                if (index != -1)
+                if (conf.ConnectionStrings.ConnectionStrings[connectionName] != null)
                 {
-                    connectSettings = conf.ConnectionStrings.ConnectionStrings[index];
+                    connectSettings = conf.ConnectionStrings.ConnectionStrings[connectionName];
                     connectSettings.ConnectionString = connectionString;
                 }
                 else
@@ -173,7 +172,7 @@ namespace ObraRo
                 webSite = webSite.Substring(websitePrefixLong.Length);
             }
 
-            Configuration conf = WebConfigurationManager.OpenWebConfiguration("\\" + virtualDirectory, webSite);
+            Configuration conf = WebConfigurationManager.OpenWebConfiguration("/" + virtualDirectory, webSite);
 
             if (conf != null)
             {
@@ -325,7 +324,7 @@ namespace ObraRo
             Configuration conf = null;
             try
             {
-                conf = WebConfigurationManager.OpenWebConfiguration("\\" + virtualDirectory, webSite);
+                conf = WebConfigurationManager.OpenWebConfiguration("/" + virtualDirectory, webSite);
             }
             catch (Exception ex)
             {
