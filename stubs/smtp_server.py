@@ -37,7 +37,7 @@ def main():
 
     def authenticator(server, session, envelope, mechanism, auth_data):
         ok = auth_data.login.decode() == user and auth_data.password.decode() == password
-        return AuthResult(success=ok)
+        return AuthResult(success=ok, handled=False)
 
     controller = Controller(Store(folder), hostname="127.0.0.1", port=int(port),
                             tls_context=context, require_starttls=True,
