@@ -48,7 +48,9 @@ namespace ObraRo
 
         public override int GetHashCode()
         {
-            return (Year << 16) ^ (Month << 12) ^ (Day << 6) ^ (Hour << 20) ^ (Minute << 8) ^ Second ^ Milliseconds;
+            // Year, Month and Day are among the compared fields, so equal values always give
+            // equal hash codes.
+            return (Year << 16) | (Month << 8) | Day;
         }
 
         public Object Clone()

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.IsolatedStorage;
+using System.Reflection;
 using Xunit;
 
 namespace ObraRo.Tests
@@ -97,10 +98,23 @@ namespace ObraRo.Tests
         [Fact]
         public void UserFilesOpenAndCopyOut()
         {
-            if (Directory.Exists(IOServices.UserAppDataPath))
+            // UserAppDataPath is pointed at a folder that does not exist yet, so no user's data is
+            // removed.
+            FieldInfo cached = typeof(IOServices).GetField("userAppDataPathCached", BindingFlags.NonPublic | BindingFlags.Static);
+            cached.SetValue(null, Path.Combine(TestFolder.Create(), "user"));
+            try
             {
-                Directory.Delete(IOServices.UserAppDataPath, true);
+                OpenAndCopyOut();
             }
+            finally
+            {
+                cached.SetValue(null, null);
+            }
+        }
+
+        static void OpenAndCopyOut()
+        {
+            Assert.False(Directory.Exists(IOServices.UserAppDataPath));
             IsolatedStorageFile store = null;
             string name = "iso-" + Guid.NewGuid().ToString("N") + ".txt";
             using (FileStream stream = IOServices.GetIsolatedStorageFile(name, ref store))
