@@ -104,32 +104,27 @@ namespace ObraRo.Tests
             cached.SetValue(null, Path.Combine(TestFolder.Create(), "user"));
             try
             {
-                OpenAndCopyOut();
+                Assert.False(Directory.Exists(IOServices.UserAppDataPath));
+                IsolatedStorageFile store = null;
+                string name = "iso-" + Guid.NewGuid().ToString("N") + ".txt";
+                using (FileStream stream = IOServices.GetIsolatedStorageFile(name, ref store))
+                {
+                    Assert.NotNull(stream);
+                    new StreamWriter(stream) { AutoFlush = true }.Write("per user");
+                }
+                Assert.Equal("per user", File.ReadAllText(Path.Combine(IOServices.UserAppDataPath, name)));
+
+                string destination = Path.Combine(TestFolder.Create(), "copy.txt");
+                Assert.True(IOServices.CopyFromIsolatedStorageFile(name, destination));
+                Assert.Equal("per user", File.ReadAllText(destination));
+
+                Directory.CreateDirectory(Path.Combine(IOServices.UserAppDataPath, "folder"));
+                Assert.False(IOServices.CopyFromIsolatedStorageFile("folder", destination));
             }
             finally
             {
                 cached.SetValue(null, null);
             }
-        }
-
-        static void OpenAndCopyOut()
-        {
-            Assert.False(Directory.Exists(IOServices.UserAppDataPath));
-            IsolatedStorageFile store = null;
-            string name = "iso-" + Guid.NewGuid().ToString("N") + ".txt";
-            using (FileStream stream = IOServices.GetIsolatedStorageFile(name, ref store))
-            {
-                Assert.NotNull(stream);
-                new StreamWriter(stream) { AutoFlush = true }.Write("per user");
-            }
-            Assert.Equal("per user", File.ReadAllText(Path.Combine(IOServices.UserAppDataPath, name)));
-
-            string destination = Path.Combine(TestFolder.Create(), "copy.txt");
-            Assert.True(IOServices.CopyFromIsolatedStorageFile(name, destination));
-            Assert.Equal("per user", File.ReadAllText(destination));
-
-            Directory.CreateDirectory(Path.Combine(IOServices.UserAppDataPath, "folder"));
-            Assert.False(IOServices.CopyFromIsolatedStorageFile("folder", destination));
         }
     }
 }
