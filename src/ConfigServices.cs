@@ -3,8 +3,9 @@ using System.Configuration;
 namespace ObraRo
 {
     /// <summary>
-    /// Helpers for reading and writing appSettings. Writes change only the in-memory Configuration;
-    /// nothing here calls Save, so the caller must save for a change to persist.
+    /// Helpers for reading and writing appSettings. Writes to a given Configuration change only
+    /// that copy in memory, so the caller must save it for a change to persist; the overload that
+    /// takes exePath saves the copy it opens itself.
     /// </summary>
     public static class ConfigServices
     {
@@ -63,9 +64,10 @@ namespace ObraRo
         public static bool SetAppSetting(string exePath, string settingName, string value)
         {
             Configuration config = GetAppConfigByExe(exePath);
-            if (config != null)
+            if (config != null && SetAppSetting(config, settingName, value))
             {
-                return SetAppSetting(config, settingName, value);
+                config.Save();
+                return true;
             }
             return false;
         }

@@ -5,8 +5,8 @@ using System.Runtime.Serialization.Formatters.Binary;
 namespace ObraRo
 {
     /// <summary>
-    /// Reads loose date and time text: general parsing first, then a year-month-day-time prefix,
-    /// then a weekday name with a time.
+    /// Reads loose date and time text: general parsing first, then the first year-month-day-time
+    /// in the text, then a weekday name with a time.
     /// </summary>
     public class DateTimeServices
     {
@@ -53,7 +53,7 @@ namespace ObraRo
 
                 if (m.Success)
                 {
-                    if (DateTime.TryParse(s.Substring(0, m.Length), out date))
+                    if (DateTime.TryParse(s.Substring(m.Index, m.Length), out date))
                     {
                         return true;
                     }

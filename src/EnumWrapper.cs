@@ -62,7 +62,8 @@ namespace ObraRo
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // Equal wrappers hold values with equal hash codes, so they hash alike.
+            return obj.GetHashCode();
         }
     }
 }

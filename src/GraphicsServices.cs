@@ -28,6 +28,7 @@ namespace ObraRo
                         bmp.SetPixel(i, j, Color.FromArgb(a, r, g, b));
                     }
                 }
+                tempBmp.Dispose();
                 return bmp;
             }
         }

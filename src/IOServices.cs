@@ -32,8 +32,8 @@ namespace ObraRo
 	    /// </summary>
 	    private static string liveprojectTempFolder = null;
 
-        [DllImport("mpr.dll")]
-        private static extern int WNetGetUniversalName(string localPath, int dwInfoLevel, ref StringBuilder buffer, ref int bufferSize);
+        [DllImport("mpr.dll", CharSet = CharSet.Unicode)]
+        private static extern int WNetGetUniversalName(string localPath, int dwInfoLevel, IntPtr buffer, ref int bufferSize);
         [DllImport("mpr.dll", CharSet = CharSet.Unicode)]
         private static extern int WNetRestoreConnectionW(IntPtr hWnd, string localDrive);
 
@@ -193,6 +193,7 @@ namespace ObraRo
                 }
                 catch (Exception e)
                 {
+                    liveprojectTempFolder = null;
                     KSLLogging.Log(e);
                 }
                 return null;
@@ -479,9 +480,13 @@ namespace ObraRo
             {
                 if (maxTime > 0)
                 {
-                    // If the timeout expires the process is still running, and reading ExitCode
-                    // then throws InvalidOperationException. The batch file is then never deleted.
-                    process.WaitForExit(maxTime); // In milli-seconds.
+                    // If the timeout expires the process is still running, so it is ended before
+                    // its ExitCode is read and the batch file deleted.
+                    if (!process.WaitForExit(maxTime)) // In milli-seconds.
+                    {
+                        process.Kill();
+                        process.WaitForExit();
+                    }
                 }
                 else
                 {
@@ -532,18 +537,18 @@ namespace ObraRo
         
         public static string ConvertLocalPathToUnc(string localPath)
         {
+            IntPtr buffer = IntPtr.Zero;
             try
             {
-                StringBuilder str = new StringBuilder();
                 int int32 = 0;
                 // Starts with a zero-size buffer so the first call reports the required size
                 // through ERROR_MORE_DATA. Any other status, including success on the first try,
                 // returns null.
-                int status = WNetGetUniversalName(localPath, UNIVERSAL_NAME_INFO_LEVEL, ref str, ref int32);
+                int status = WNetGetUniversalName(localPath, UNIVERSAL_NAME_INFO_LEVEL, buffer, ref int32);
                 if (status == ERROR_MORE_DATA)
                 {
-                    str = new StringBuilder(int32);
-                    status = WNetGetUniversalName(localPath, UNIVERSAL_NAME_INFO_LEVEL, ref str, ref int32);
+                    buffer = Marshal.AllocHGlobal(int32);
+                    status = WNetGetUniversalName(localPath, UNIVERSAL_NAME_INFO_LEVEL, buffer, ref int32);
                     if (status != 0)
                     {
                         return null;
@@ -553,11 +558,17 @@ namespace ObraRo
                 {
                     return null;
                 }
-                return str.ToString();
+                // Level 1 fills a UNIVERSAL_NAME_INFO: a pointer to the UNC name, which the
+                // buffer holds after it.
+                return Marshal.PtrToStringUni(Marshal.ReadIntPtr(buffer));
             }
             catch (Exception e)
             {
                 KSLLogging.Log(e);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(buffer);
             }
             return null;
         }

@@ -30,12 +30,14 @@ namespace ObraRo
         /// </summary>
         public static bool SendMail(string to, string from, string subject, string body, string[] attachments)
         {
+            SmtpClient smtpClient = null;
+            MailMessage mailMessage = null;
             try
             {
-                SmtpClient smtpClient = new SmtpClient(SmtpHost, SmtpPort);
+                smtpClient = new SmtpClient(SmtpHost, SmtpPort);
                 smtpClient.EnableSsl = true;
                 smtpClient.Credentials = new NetworkCredential(SmtpEmail, SmtpPassword);
-                MailMessage mailMessage = new MailMessage();
+                mailMessage = new MailMessage();
                 // A malformed or null address throws here and makes the whole send fail.
                 MailAddress mailAddress1 = new MailAddress(to);
                 mailMessage.To.Add(mailAddress1);
@@ -60,8 +62,6 @@ namespace ObraRo
                         }
                     }
                 }
-                // Neither the message nor the client is disposed, so attachment files stay open
-                // until finalization.
                 smtpClient.Send(mailMessage);
                 Error = null;
                 return true;
@@ -71,6 +71,20 @@ namespace ObraRo
                 KSLLogging.Log(ex);
                 Error = ex;
                 return false;
+            }
+            finally
+            {
+                // Both are disposed, so the attachment files are closed; the attachments are
+                // disposed by name, since Mono's MailMessage.Dispose leaves them open.
+                if (mailMessage != null)
+                {
+                    mailMessage.Attachments.Dispose();
+                    mailMessage.Dispose();
+                }
+                if (smtpClient != null)
+                {
+                    smtpClient.Dispose();
+                }
             }
         }
     }

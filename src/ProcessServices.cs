@@ -89,9 +89,10 @@ namespace ObraRo
         public static bool RunCommand(string cmd, string arguments, bool showWindow, bool waitForExit)
         {
             bool result = true;
+            Process p = null;
             try
             {
-                Process p = new Process();
+                p = new Process();
 
                 p.StartInfo.FileName = cmd;
                 p.StartInfo.Arguments = arguments;                
@@ -121,6 +122,13 @@ namespace ObraRo
                 MessageBox.Show(ex.Message, "Error");
                 KSLLogging.Log(ex);
                 result = false;
+            }
+            finally
+            {
+                if (p != null)
+                {
+                    p.Dispose();
+                }
             }
             return result;
         }

@@ -72,7 +72,10 @@ namespace ObraRo
                 
                 if (secureFile != null && secureFile.ValidateAdminPassword(adminPassword))
                 {
-                    secureFile.ReadFileData(adminPassword, source);
+                    if (!secureFile.ReadFileData(adminPassword, source))
+                    {
+                        return false;
+                    }
                     // The cached instance has already been changed in place before this write
                     // runs.
                     if (!Serialize(secureFile, path, Key))
@@ -160,7 +163,7 @@ namespace ObraRo
                         {
                             secureFile = Deserialize(path, Key);
                             // Deserialize reports failure as null rather than throwing, so a
-                            // failed read returns null here and leaves any cached entry untouched.
+                            // failed read falls back to any cached entry here.
                             if (secureFile != null)
                             {
                                 if (SecureFileCache.ContainsKey(path))
@@ -171,6 +174,10 @@ namespace ObraRo
                                 {
                                     SecureFileCache.Add(path, secureFile);
                                 }
+                            }
+                            else if (SecureFileCache.ContainsKey(path))
+                            {
+                                secureFile = SecureFileCache[path];
                             }
                         }
                         catch (Exception e)
@@ -239,15 +246,15 @@ namespace ObraRo
         }
 
         /// <summary>
-        /// Returns the inner extension of a container name: "report.pdf.lpsec" gives ".pdf". Names
-        /// without the container extension come back whole.
+        /// Returns the inner file name of a container name: "report.pdf.lpsec" gives "report.pdf".
+        /// Names without the container extension come back whole.
         /// </summary>
         public static string GetFilename(string filename)
         {
             string extension = Path.GetExtension(filename);
             if (IsSecureFileExtension(extension))
             {                
-                return Path.GetExtension(filename.Substring(0, filename.Length - extension.Length));
+                return filename.Substring(0, filename.Length - extension.Length);
             }
             return filename;
         }
@@ -368,6 +375,10 @@ namespace ObraRo
                     }
                     IOServices.DeleteFileSafe(tempFile);
                 }
+                else
+                {
+                    return false;
+                }
             }
             catch (Exception e)
             {
@@ -396,6 +407,10 @@ namespace ObraRo
                     {
                         fileStream.Write(fileData, 0, fileData.Length);
                     }
+                }
+                else
+                {
+                    return false;
                 }
             }
             catch (Exception e)

@@ -422,9 +422,8 @@ namespace ObraRo
         }
 
 	    /// <summary>
-	    /// The native callback receives a pointer, so HELPINFO.UnmarshalFrom matches what native
-	    /// code delivers better than this by-value signature does.
+	    /// The native callback receives a pointer to a HELPINFO; read it with HELPINFO.UnmarshalFrom.
 	    /// </summary>
-	    public delegate void MsgBoxCallback(HELPINFO lpHelpInfo);
+	    public delegate void MsgBoxCallback(IntPtr lpHelpInfo);
     }
 }

@@ -168,10 +168,8 @@ namespace ObraRo
 					    {
 						    continue;
 					    }
-					    // Leaving the loop reaches the final return null, so a failed repair
-					    // reports success with doc not loaded.
-					    break;
 				    }
+				    // A failed repair returns the load error too, since doc is not loaded.
 				    return e;
 			    }
 			    catch (Exception e)
@@ -180,7 +178,6 @@ namespace ObraRo
 				    return e;
 			    }
 		    }
-		    return null;
 	    }
 
 	    /// <summary>

@@ -21,5 +21,17 @@ namespace ObraRo.Tests
 
             Assert.Equal("blue", ConfigServices.GetAppSetting(ConfigServices.GetAppConfigByConfig(path), "color"));
         }
+
+        [Fact]
+        public void SetAppSettingOfAnExeSavesItsConfig()
+        {
+            string exe = Path.Combine(TestFolder.Create(), "Planner.exe");
+            File.WriteAllText(exe, "");
+            File.WriteAllText(exe + ".config", "<?xml version=\"1.0\"?><configuration><appSettings>" +
+                "<add key=\"color\" value=\"red\" /></appSettings></configuration>");
+
+            Assert.True(ConfigServices.SetAppSetting(exe, "color", "blue"));
+            Assert.Equal("blue", ConfigServices.GetAppSetting(exe, "color"));
+        }
     }
 }

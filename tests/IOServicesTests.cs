@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Reflection;
@@ -93,6 +94,30 @@ namespace ObraRo.Tests
             Assert.True(IOServices.Exists(path));
             Assert.False(IOServices.Exists(Path.Combine(folder, "missing.txt")));
             Assert.False(IOServices.Exists(folder));
+        }
+
+        static string Executable(string name)
+        {
+            string path = Path.Combine(TestFolder.Create(), name);
+            File.WriteAllText(path, "");
+            Process.Start("chmod", "+x " + path).WaitForExit();
+            return path;
+        }
+
+        [Fact]
+        public void BatchFileRunsAndIsDeletedEvenAfterMaxTime()
+        {
+            // The files are made executable first, as a shell runs only those here; writing the
+            // commands keeps that mode.
+            string batch = Executable("quick.sh");
+            Assert.Equal(3, IOServices.RunCmdsInBatchFile(batch, new List<string> { "#!/bin/sh", "exit 3" }, 0));
+            Assert.False(File.Exists(batch));
+
+            batch = Executable("slow.sh");
+            Stopwatch watch = Stopwatch.StartNew();
+            IOServices.RunCmdsInBatchFile(batch, new List<string> { "#!/bin/sh", "exec sleep 60" }, 500);
+            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(30));
+            Assert.False(File.Exists(batch));
         }
 
         [Fact]

@@ -69,6 +69,8 @@ namespace ObraRo.Tests
             Assert.Contains("See the attached plan.", message);
             Assert.Contains("plan.txt", message);
             Assert.DoesNotContain("missing.txt", message);
+            // The attachment is closed again, so it can be opened for writing alone.
+            File.Open(attachment, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
         }
 
         [Fact]

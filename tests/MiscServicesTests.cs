@@ -8,6 +8,7 @@ namespace ObraRo.Tests
         public void IsEmail()
         {
             Assert.True(MiscServices.IsEmail("ola.nordmann@example.no"));
+            Assert.True(MiscServices.IsEmail("ola.nordmann@example.museum"));
             Assert.False(MiscServices.IsEmail("ola.nordmann@"));
             Assert.False(MiscServices.IsEmail("no at sign.no"));
             Assert.False(MiscServices.IsEmail(null));

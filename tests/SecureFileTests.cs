@@ -56,13 +56,14 @@ namespace ObraRo.Tests
             Assert.True(SecureFile.SaveSecureFile("admin", path, secureFile));
             Assert.False(SecureFile.UpdateSecureFile("wrong", path, second));
 
-            secureFile.ReadFileData("wrong", second);
+            Assert.False(secureFile.ReadFileData("wrong", second));
             Assert.Equal(File.ReadAllBytes(first), secureFile.GetFileData(null));
-            secureFile.WriteFileData("wrong", Path.Combine(folder, "out.mpp"));
+            Assert.False(secureFile.WriteFileData("wrong", Path.Combine(folder, "out.mpp")));
             Assert.False(File.Exists(Path.Combine(folder, "out.mpp")));
             Assert.True(secureFile.WriteFileData("admin", Path.Combine(folder, "out.mpp")));
             Assert.Equal(File.ReadAllBytes(first), File.ReadAllBytes(Path.Combine(folder, "out.mpp")));
 
+            Assert.False(SecureFile.UpdateSecureFile("admin", path, Path.Combine(folder, "missing.mpp")));
             Assert.True(SecureFile.UpdateSecureFile("admin", path, second));
             Assert.Equal(File.ReadAllBytes(second), SecureFile.GetSecureFile(path, true).GetFileData(null));
         }
@@ -80,7 +81,7 @@ namespace ObraRo.Tests
             Assert.True(SecureFile.IsSecureFile("plan.mpp.lpsec"));
             Assert.True(SecureFile.IsSecureFile("plan.mpp.LPSEC"));
             Assert.False(SecureFile.IsSecureFile("plan.mpp"));
-            Assert.Equal(".mpp", SecureFile.GetFilename("plan.mpp.lpsec"));
+            Assert.Equal("plan.mpp", SecureFile.GetFilename("plan.mpp.lpsec"));
             Assert.Equal("plan.mpp", SecureFile.GetFilename("plan.mpp"));
         }
 
