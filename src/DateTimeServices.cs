@@ -26,7 +26,7 @@ namespace ObraRo
         /// Year, month and day in that order, each separated by one of '-', space, '/' or '.', then
         /// a time. Month and day may be one digit, so "2023-5-7 14:30" matches.
         /// </summary>
-        private static Regex r1 = new Regex(yearRegEx + separatorRegEx +
+        private static Regex dateAndTimeRegex = new Regex(yearRegEx + separatorRegEx +
                                                   numericMonthRegEx + separatorRegEx +
                                                   numericDayOfMonthRegEx + @"\s*" + timeRegEx);
 
@@ -35,7 +35,7 @@ namespace ObraRo
         /// Anchored at the start: a three-letter weekday name, one whitespace character and a time,
         /// such as "Fri 14:30".
         /// </summary>
-        private static Regex r2 = new Regex(@"(\A" + daysRegEx + @"\s" + timeRegEx + ")");
+        private static Regex weekdayAndTimeRegex = new Regex(@"(\A" + daysRegEx + @"\s" + timeRegEx + ")");
 
         public static bool ParseDateTime(string s, out DateTime date)
         {
@@ -49,7 +49,7 @@ namespace ObraRo
                     return true;
                 }
 
-                Match m = r1.Match(s);
+                Match m = dateAndTimeRegex.Match(s);
 
                 if (m.Success)
                 {
@@ -60,7 +60,7 @@ namespace ObraRo
                 }
 
 
-                if (r2.IsMatch(s))
+                if (weekdayAndTimeRegex.IsMatch(s))
                 {
                     // Splits at the first digit: the weekday name comes before it and the time
                     // after it.
