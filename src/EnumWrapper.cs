@@ -20,9 +20,9 @@ namespace ObraRo
             if (Enums == null)
             {
                 Enums = new List<EnumWrapper<T>>();
-                foreach (T type in Enum.GetValues(typeof(T)))
+                foreach (T value in Enum.GetValues(typeof(T)))
                 {
-                    Enums.Add(new EnumWrapper<T>(type));
+                    Enums.Add(new EnumWrapper<T>(value));
                 }
             }
             return Enums;

@@ -540,15 +540,15 @@ namespace ObraRo
             IntPtr buffer = IntPtr.Zero;
             try
             {
-                int int32 = 0;
+                int bufferSize = 0;
                 // Starts with a zero-size buffer so the first call reports the required size
                 // through ERROR_MORE_DATA. Any other status, including success on the first try,
                 // returns null.
-                int status = WNetGetUniversalName(localPath, UNIVERSAL_NAME_INFO_LEVEL, buffer, ref int32);
+                int status = WNetGetUniversalName(localPath, UNIVERSAL_NAME_INFO_LEVEL, buffer, ref bufferSize);
                 if (status == ERROR_MORE_DATA)
                 {
-                    buffer = Marshal.AllocHGlobal(int32);
-                    status = WNetGetUniversalName(localPath, UNIVERSAL_NAME_INFO_LEVEL, buffer, ref int32);
+                    buffer = Marshal.AllocHGlobal(bufferSize);
+                    status = WNetGetUniversalName(localPath, UNIVERSAL_NAME_INFO_LEVEL, buffer, ref bufferSize);
                     if (status != 0)
                     {
                         return null;

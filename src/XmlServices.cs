@@ -184,7 +184,7 @@ namespace ObraRo
 	    /// We will try to fix this problem by replacing the invalid character
 	    /// with a space
 	    /// </summary>
-	    /// <param name="filename">name of the festFile</param>
+	    /// <param name="filename">name of the XML file</param>
 	    /// <returns>true, if success</returns>
 	    private static bool ReplaceSpecialChars(string filename, long lineNumber, int linePosition)
 	    {
