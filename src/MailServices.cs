@@ -39,10 +39,8 @@ namespace ObraRo
                 smtpClient.Credentials = new NetworkCredential(SmtpEmail, SmtpPassword);
                 mailMessage = new MailMessage();
                 // A malformed or null address throws here and makes the whole send fail.
-                MailAddress mailAddress1 = new MailAddress(to);
-                mailMessage.To.Add(mailAddress1);
-                MailAddress mailAddress2 = new MailAddress(from);
-                mailMessage.From = mailAddress2;
+                mailMessage.To.Add(new MailAddress(to));
+                mailMessage.From = new MailAddress(from);
                 mailMessage.Subject = subject;
                 mailMessage.Body = body;
                 if (attachments != null)

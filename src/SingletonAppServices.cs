@@ -189,20 +189,16 @@ namespace ObraRo
             {
                 if (MainForm != null && !MainForm.IsDisposed)
                 {
+                    BasicDeleg activate = delegate()
                     {
-                        BasicDeleg temp2 = delegate()
-                        {
-                            MainForm.ShowInTaskbar = true;
-                            if (MainForm.WindowState == FormWindowState.Minimized) { MainForm.WindowState = FormWindowState.Normal; }
-                            MainForm.Show();
-                            MainForm.Activate();
-                            return;
-                        };
-                        BasicDeleg temp4 = temp2;
-                        // Form members must be used on the UI thread; Invoke blocks until the
-                        // delegate has run there.
-                        MainForm.Invoke(temp4);
-                    }
+                        MainForm.ShowInTaskbar = true;
+                        if (MainForm.WindowState == FormWindowState.Minimized) { MainForm.WindowState = FormWindowState.Normal; }
+                        MainForm.Show();
+                        MainForm.Activate();
+                    };
+                    // Form members must be used on the UI thread; Invoke blocks until the
+                    // delegate has run there.
+                    MainForm.Invoke(activate);
                 }
                 if (commandLineArgs != null && commandLineArgs.Length > 0 && ReceiveCommandLineArgsEvent != null)
                 {
