@@ -62,7 +62,7 @@ namespace ObraRo
             string fullPath = System.IO.Path.Combine(path, "aspnet_regiis.bat");
             List<string> lines = new List<string>();
             lines.Add(@"@echo off");
-            lines.Add(@"%windir%\Microsoft.NET\Framework\v2.0.50727\aspnet_regiis " + args);
+            lines.Add(aspnet_regiis + " " + args);
             IOServices.RunCmdsInBatchFile(fullPath, lines, 60000);
         }
 
